@@ -4,6 +4,9 @@ using System.Text.RegularExpressions;
 
 namespace Soccer_News.RSS_Feed
 {
+    /*
+     * Represents a single item in a RSS feed.
+     */
     public class RssFeedItem
     {
         /// <summary>
@@ -17,7 +20,10 @@ namespace Soccer_News.RSS_Feed
         public string PubDate { get; set; }
         public string Description { get; set; }
         public string ThumbNail { get; set; }
-        public bool isValid { get; set; }
+        /// <summary>
+        /// Only items still valid after parsing are added to the feed list.
+        /// </summary>
+        public bool isValid { get; set; } // to tell if a download was unsuccessful
 
         /// <summary>
         /// isValid starts true so items are kept unless InvalidateItem is called.
@@ -41,6 +47,10 @@ namespace Soccer_News.RSS_Feed
             CorrectDescription();
         }
 
+        /// <summary>
+        /// This is used for the loading placeholder and for the error entry added when a download
+        /// fails; both get the default thumbnail and an empty link.
+        /// </summary>
         public RssFeedItem(string title, string link, string pubDate)
         {
             Title = title;
@@ -67,10 +77,14 @@ namespace Soccer_News.RSS_Feed
 
         public void correctURL()
         {
+            if (!Link.StartsWith("http://")) {
+                Link = "http://sports.yahoo.com/soccer/" + Link;
+            }
             Uri u = new Uri(Link);
             Link = u.ToString();
         }
 
+        // Used to correct words that aren't fully downloded
         public void CorrectItems()
         {
             // CDATA markers go first so they are not left behind in the text the later steps
@@ -79,6 +93,12 @@ namespace Soccer_News.RSS_Feed
             CorrectDescription();
             CorrectTitle();
             ProcessDate();
+            // This appends an ellipsis unless one is already there, so a second call changes
+            // nothing.
+            if ( !Title.EndsWith("...") )
+                Title += "...";
+            if (!Description.EndsWith("..."))
+                Description += "...";
         }
 
         public void RemoveDataTags()
@@ -111,8 +131,9 @@ namespace Soccer_News.RSS_Feed
         /// </summary>
         public RssFeedItem InvalidateItem()
         {
-            isValid = false;
-            return this;
+            isValid = false; // make this item not valid
+            // This returns the same item so ReadItem can stop early in a single return statement.
+            return this; // give us ourself
         }
     }
 }
