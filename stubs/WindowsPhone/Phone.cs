@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
@@ -140,7 +141,8 @@ namespace Microsoft.Phone.Controls
                 Source = uri;
                 Navigated?.Invoke(this, new NavigationEventArgs(uri));
             }, null);
-            ui.Post(_ => LoadCompleted?.Invoke(this, new NavigationEventArgs(uri)), null);
+            // The page takes a moment to load.
+            Task.Delay(500).ContinueWith(_ => ui.Post(__ => LoadCompleted?.Invoke(this, new NavigationEventArgs(uri)), null));
         }
     }
 }
