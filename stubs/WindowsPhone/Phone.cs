@@ -21,10 +21,7 @@ namespace System.Windows.Navigation
         public Uri Uri { get; }
     }
 
-    public class NavigationFailedEventArgs : NavigationEventArgs
-    {
-        public NavigationFailedEventArgs(Uri uri) : base(uri) { }
-    }
+    public class NavigationFailedEventArgs : EventArgs { }
 
     public class NavigationContext
     {
@@ -85,7 +82,7 @@ namespace Microsoft.Phone.Controls
             using var view = app.GetManifestResourceStream(parts[0].TrimStart('/'));
             if (view == null)
             {
-                NavigationFailed?.Invoke(this, new NavigationFailedEventArgs(source));
+                NavigationFailed?.Invoke(this, new NavigationFailedEventArgs());
                 return;
             }
             XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";

@@ -71,8 +71,6 @@ namespace System.Windows
 
     public class ApplicationUnhandledExceptionEventArgs : EventArgs
     {
-        public ApplicationUnhandledExceptionEventArgs(Exception e) { ExceptionObject = e; }
-        public Exception ExceptionObject { get; }
         public bool Handled { get; set; }
     }
 
@@ -95,9 +93,9 @@ namespace System.Windows
         public UIElement RootVisual { get; set; }
         public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
 
-        internal bool RaiseUnhandled(Exception e)
+        internal bool RaiseUnhandled()
         {
-            var args = new ApplicationUnhandledExceptionEventArgs(e);
+            var args = new ApplicationUnhandledExceptionEventArgs();
             UnhandledException?.Invoke(this, args);
             return args.Handled;
         }
@@ -247,9 +245,9 @@ namespace System.Windows.Threading
                 {
                     work();
                 }
-                catch (Exception e) when (Application.Current != null)
+                catch (Exception) when (Application.Current != null)
                 {
-                    if (!Application.Current.RaiseUnhandled(e))
+                    if (!Application.Current.RaiseUnhandled())
                         throw;
                 }
             }
