@@ -40,6 +40,10 @@ public class PhoneTests
         Phone.Tap(Find<ListBox>("ListBox" + list).Children[0]);
     }
 
+    // Waits for the Browser page to show the story it was opened with.
+    void ShowStory() =>
+        Assert.True(Phone.Run(() => Page is Browser && Find<WebBrowser>("webBrowser").Source != null, 5));
+
     [Fact]
     public void StartShowsMainPageInTheTrial()
     {
@@ -68,7 +72,7 @@ public class PhoneTests
     {
         Start();
         OpenStory();
-        Assert.True(Phone.Run(() => Page is Browser && Find<WebBrowser>("webBrowser").Source != null, 5));
+        ShowStory();
         Assert.Equal("http://www.goal.com/en-us/news/1", Find<WebBrowser>("webBrowser").Source.ToString());
     }
 
@@ -77,7 +81,7 @@ public class PhoneTests
     {
         Start();
         OpenStory();
-        Assert.True(Phone.Run(() => Page is Browser && Find<WebBrowser>("webBrowser").Source != null, 5));
+        ShowStory();
         var panel = Find<StackPanel>("GoBackPanel");
         var browser = Find<WebBrowser>("webBrowser");
         browser.Navigate(new Uri("http://www.goal.com/more"));
@@ -118,7 +122,7 @@ public class PhoneTests
             Phone.Tap(Find<RadioButton>("InternalBrowser"));
             Assert.Equal("False", IsolatedStorageSettings.ApplicationSettings["OpenExternal"]);
             OpenStory();
-            Assert.True(Phone.Run(() => Page is Browser && Find<WebBrowser>("webBrowser").Source != null, 5));
+            ShowStory();
             Assert.Equal(new Thickness(0, 10, 0, 0), Find<WebBrowser>("webBrowser").Margin);
         }
         finally

@@ -85,8 +85,7 @@ namespace Microsoft.Phone.Controls
                 NavigationFailed?.Invoke(this, new NavigationFailedEventArgs());
                 return;
             }
-            XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
-            var type = app.GetType(XElement.Load(view).Attribute(x + "Class").Value);
+            var type = app.GetType(XElement.Load(view).Attribute(XamlReader.X + "Class").Value);
             var page = (PhoneApplicationPage)Activator.CreateInstance(type);
             foreach (var pair in parts.Length > 1 ? parts[1].Split('&') : new string[0])
             {

@@ -117,7 +117,7 @@ namespace System.Windows
     // the component's handlers, children, property elements, {StaticResource} and one-time {Binding}.
     class XamlReader
     {
-        static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
+        internal static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
         readonly object component;
         internal readonly Dictionary<string, object> Names = new Dictionary<string, object>();
 
