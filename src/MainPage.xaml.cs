@@ -183,9 +183,9 @@ namespace Soccer_News
                 }
                 else
                 {
-                    // The link is appended to the query unencoded; Browser reads it back from the
-                    // "url" key.
-                    NavigationService.Navigate(new Uri("/Browser.xaml?url=" + selectedItem.Link, UriKind.Relative));
+                    // The link is escaped into the query, so its own query and fragment stay whole;
+                    // Browser reads it back from the "url" key.
+                    NavigationService.Navigate(new Uri("/Browser.xaml?url=" + Uri.EscapeDataString(selectedItem.Link), UriKind.Relative));
                 }
             }
 
@@ -218,7 +218,7 @@ namespace Soccer_News
                 }
                 else
                 {
-                    NavigationService.Navigate(new Uri("/Browser.xaml?url=" + selectedItem.Link, UriKind.Relative));
+                    NavigationService.Navigate(new Uri("/Browser.xaml?url=" + Uri.EscapeDataString(selectedItem.Link), UriKind.Relative));
                 }
             }
 
@@ -250,7 +250,7 @@ namespace Soccer_News
                 }
                 else
                 {
-                    NavigationService.Navigate(new Uri("/Browser.xaml?url=" + selectedItem.Link, UriKind.Relative));
+                    NavigationService.Navigate(new Uri("/Browser.xaml?url=" + Uri.EscapeDataString(selectedItem.Link), UriKind.Relative));
                 }
             }
 
@@ -283,7 +283,7 @@ namespace Soccer_News
                 }
                 else
                 {
-                    NavigationService.Navigate(new Uri("/Browser.xaml?url=" + selectedItem.Link, UriKind.Relative));
+                    NavigationService.Navigate(new Uri("/Browser.xaml?url=" + Uri.EscapeDataString(selectedItem.Link), UriKind.Relative));
                 }
             }
 
@@ -316,7 +316,7 @@ namespace Soccer_News
                 }
                 else
                 {
-                    NavigationService.Navigate(new Uri("/Browser.xaml?url=" + selectedItem.Link, UriKind.Relative));
+                    NavigationService.Navigate(new Uri("/Browser.xaml?url=" + Uri.EscapeDataString(selectedItem.Link), UriKind.Relative));
                 }
             }
 
@@ -348,7 +348,7 @@ namespace Soccer_News
                 }
                 else
                 {
-                    NavigationService.Navigate(new Uri("/Browser.xaml?url=" + selectedItem.Link, UriKind.Relative));
+                    NavigationService.Navigate(new Uri("/Browser.xaml?url=" + Uri.EscapeDataString(selectedItem.Link), UriKind.Relative));
                 }
             }
 
@@ -379,7 +379,7 @@ namespace Soccer_News
                 }
                 else
                 {
-                    NavigationService.Navigate(new Uri("/Browser.xaml?url=" + selectedItem.Link, UriKind.Relative));
+                    NavigationService.Navigate(new Uri("/Browser.xaml?url=" + Uri.EscapeDataString(selectedItem.Link), UriKind.Relative));
                 }
             }
 
@@ -398,7 +398,7 @@ namespace Soccer_News
             }
             else
             {
-                NavigationService.Navigate(new Uri("/Browser.xaml?url=" + ((TextBlock)sender).DataContext.ToString(), UriKind.Relative));
+                NavigationService.Navigate(new Uri("/Browser.xaml?url=" + Uri.EscapeDataString(((TextBlock)sender).DataContext.ToString()), UriKind.Relative));
             }
         }
 

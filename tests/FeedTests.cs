@@ -35,7 +35,7 @@ public class FeedTests
     }
 
     [Fact]
-    public void ItemsWithoutTitleAreDroppedAndRelativeLinksGoToYahoo()
+    public void ItemsWithoutTitleOrDescriptionAreDroppedAndRelativeLinksGoToYahoo()
     {
         var items = Download(Yahoo);
         Assert.Equal(["Yahoo: Bayern through...", "Yahoo: Juve unbeaten..."], items.Select(i => i.Title));

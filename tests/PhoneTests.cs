@@ -71,9 +71,9 @@ public class PhoneTests
     public void ARowOpensItsStoryInTheBrowserPage()
     {
         Start();
-        OpenStory();
+        OpenStory("USA");
         ShowStory();
-        Assert.Equal("http://www.goal.com/en-us/news/1", Find<WebBrowser>("webBrowser").Source.ToString());
+        Assert.Equal("http://rssfeeds.usatoday.com/story/1?page=2&lang=en", Find<WebBrowser>("webBrowser").Source.ToString());
     }
 
     [Fact]

@@ -66,8 +66,8 @@ namespace Soccer_News.RSS_Feed
 
                         // Retrieve the content
                         Stream streamResult = e.Result;
-                        // Create a stream reader for the results
-                        StreamReader reader = new StreamReader(streamResult);
+                        // Create a stream reader for the results; it closes the stream when done
+                        using StreamReader reader = new StreamReader(streamResult);
                         //Read the entire result
                         string xml = reader.ReadToEnd();
                         // Now read that stream of data
@@ -192,9 +192,10 @@ namespace Soccer_News.RSS_Feed
 
             // For example, "<title>" becomes "</title>".
             string newtag = tag.Insert(1, "/"); // add a "/" character to the new tag
-            // The search starts at the item's "<item" position, not at the start of the document.
+            // The search starts at the item's "<item" position, and a tag found after the item's
+            // "</item>" belongs to a later item, so it is not taken.
             locationNameStart = xml.IndexOf(tag, location);
-            if (locationNameStart != -1) // if an error didn't occur 
+            if (locationNameStart != -1 && locationNameStart < xml.IndexOf("</item>", location)) // if an error didn't occur 
             {
                 // This moves past the opening tag. For example, "<title>" found at 100 puts the
                 // content start at 107.
@@ -210,7 +211,7 @@ namespace Soccer_News.RSS_Feed
 
                 }
             }
-            // An empty string means the tag or its closing tag was not found. Callers treat this
+            // An empty string means the tag or its closing tag was not found in the item. Callers treat this
             // as "not present".
             return "";
 

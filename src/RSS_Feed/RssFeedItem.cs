@@ -77,7 +77,9 @@ namespace Soccer_News.RSS_Feed
 
         public void correctURL()
         {
-            if (!Link.StartsWith("http://")) {
+            // A link read from the feed keeps its escaped "&amp;"; it is decoded to the address.
+            Link = HttpUtility.HtmlDecode(Link);
+            if (!Link.StartsWith("http://") && !Link.StartsWith("https://")) {
                 Link = "http://sports.yahoo.com/soccer/" + Link;
             }
             Uri u = new Uri(Link);
