@@ -211,8 +211,8 @@ namespace Soccer_News.RSS_Feed
 
                 }
             }
-            // An empty string means the tag or its closing tag was not found in the item. Callers treat this
-            // as "not present".
+            // An empty string means the tag or its closing tag was not found in the item. Callers
+            // treat this as "not present".
             return "";
 
 
