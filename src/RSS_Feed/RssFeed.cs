@@ -64,10 +64,8 @@ namespace Soccer_News.RSS_Feed
                             return;
                         }
 
-                        // Retrieve the content
-                        Stream streamResult = e.Result;
-                        // Create a stream reader for the results; it closes the stream when done
-                        using StreamReader reader = new StreamReader(streamResult);
+                        // Create a stream reader for the content; it closes the stream when done
+                        using StreamReader reader = new StreamReader(e.Result);
                         //Read the entire result
                         string xml = reader.ReadToEnd();
                         // Now read that stream of data
@@ -219,14 +217,13 @@ namespace Soccer_News.RSS_Feed
         }
         // Used for non-standard tages such as <description > .. </description>
         //This is a more generic version 
-        public string RetrieveTag(string xml, int location, string starTag, string endTag)
+        public string RetrieveTag(string xml, int location, string startTag, string endTag)
         {
             // Matches are limited to the current item so a later item's picture is not taken.
             string itemEndTag = "</item>";
 
             int locationNameStart, locationNameEnd, ending;
-            string endingTag = endTag;
-            locationNameStart = xml.IndexOf(starTag, location);
+            locationNameStart = xml.IndexOf(startTag, location);
             // If there is no "</item>" after the location, ending is -1, the comparison below
             // fails and "" is returned.
             ending = xml.IndexOf(itemEndTag, location);
@@ -234,11 +231,11 @@ namespace Soccer_News.RSS_Feed
             {
 
                 if ( locationNameStart < ending) { //some items have unexpected tags. This prevents unwanted feed
-                    locationNameStart += starTag.Length;
+                    locationNameStart += startTag.Length;
 
                     // The end marker is searched from just after the start marker, so a quote that
                     // is also the end marker is not matched by itself.
-                    locationNameEnd = xml.IndexOf(endingTag, locationNameStart); // checking the inferno for the / character
+                    locationNameEnd = xml.IndexOf(endTag, locationNameStart); // checking the inferno for the / character
                     if (locationNameEnd != -1)
                     {
 

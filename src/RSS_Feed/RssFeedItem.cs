@@ -82,8 +82,7 @@ namespace Soccer_News.RSS_Feed
             if (!Link.StartsWith("http://") && !Link.StartsWith("https://")) {
                 Link = "http://sports.yahoo.com/soccer/" + Link;
             }
-            Uri u = new Uri(Link);
-            Link = u.ToString();
+            Link = new Uri(Link).ToString();
         }
 
         // Used to correct words that aren't fully downloded
@@ -119,7 +118,7 @@ namespace Soccer_News.RSS_Feed
             if (i != -1)
             {
                 i += 4;
-                PubDate = PubDate.Substring(0, i).ToString();
+                PubDate = PubDate.Substring(0, i);
             }
         }
 
