@@ -70,7 +70,7 @@ namespace Soccer_News
             if (myProgressBar.Text.Length > 97)
             {
                 myProgressBar.Text = ". ";
-            };
+            }
         }
 
         
@@ -80,7 +80,6 @@ namespace Soccer_News
             if (!navigationLock)
             {
                 navigationLock = true;
-                int x = myProgressBar.Text.Length;
                 // The key must be present; an empty value leaves the browser blank and releases
                 // the lock first.
                 string place = NavigationContext.QueryString["url"];
@@ -151,9 +150,8 @@ namespace Soccer_News
         {
             // Two pops: the first removes the current page, the second yields the previous one;
             // Navigated then pushes it again.
-            string str = history.GoBack();
-            Uri newUri = new Uri(history.GoBack());
-            webBrowser.Navigate(newUri);
+            history.GoBack();
+            webBrowser.Navigate(new Uri(history.GoBack()));
         }
 
         private void PhoneApplicationPage_OrientationChanged(object sender, OrientationChangedEventArgs e)
