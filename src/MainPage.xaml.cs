@@ -142,7 +142,7 @@ namespace Soccer_News
 
         public void AddPercentComplete()
         {
-            // 34 is chosen so three increments (102) cross 100; with six feeds the count keeps
+            // 34 is chosen so three increments (102) cross 100; with seven feeds the count keeps
             // climbing past that harmlessly.
             percentComplete += 34;
         }
